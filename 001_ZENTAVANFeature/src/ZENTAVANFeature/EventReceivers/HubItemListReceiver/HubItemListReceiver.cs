@@ -26,10 +26,10 @@ namespace ZENTAVANFeature.EventReceivers.HubItemListReceiver
                 {
                     SPListItem item = notificationList.Items.Add();
                     item["Title"] = "New ZENTAVAN Hub item!";
-                    // TrackingState from the hub item becomes the notification's Importance value.
-                    item["Importance"] = properties.ListItem["TrackingState"];
+                    // ZENTAVAN_TrackingState from the hub item becomes the notification's Importance value.
+                    item["Importance"] = properties.ListItem["ZENTAVAN_TrackingState"];
                     item["Item"] = properties.ListItemId.ToString();
-                    item["Expiration"] = properties.ListItem["Expiration"];
+                    item["Expiration"] = properties.ListItem["ZENTAVAN_Expiration"];
                     item.Update();
                 }
             }
@@ -47,9 +47,9 @@ namespace ZENTAVANFeature.EventReceivers.HubItemListReceiver
                 {
                     SPListItem item = notificationList.Items.Add();
                     item["Title"] = "Updated ZENTAVAN Hub item!";
-                    item["Importance"] = properties.ListItem["TrackingState"];
+                    item["Importance"] = properties.ListItem["ZENTAVAN_TrackingState"];
                     item["Item"] = properties.ListItemId.ToString();
-                    item["Expiration"] = properties.ListItem["Expiration"];
+                    item["Expiration"] = properties.ListItem["ZENTAVAN_Expiration"];
                     item.Update();
                 }
             }

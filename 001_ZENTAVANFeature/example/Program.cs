@@ -1,0 +1,49 @@
+// Does SharePoint's part for 001 on the stand-in: makes the hub web and its lists, adds and updates
+// a hub item, and prints the notification entries that the receiver wrote.
+using System;
+using System.Globalization;
+using System.IO;
+using Microsoft.SharePoint;
+using ZENTAVANFeature.EventReceivers.HubItemListReceiver;
+
+namespace ZENTAVANFeature.Example
+{
+    /// <summary>
+    /// Arguments: CAP alert file, raw data file, tracking state, expiration date, and optionally
+    /// the tracking state that the update sets (Monitor by default).
+    /// </summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            if (args.Length < 4)
+            {
+                Console.Error.WriteLine("usage: ZENTAVANFeature.Example.exe <cap alert file> <raw data file> <tracking state> <expiration yyyy-MM-dd> [<updated tracking state>]");
+                return 2;
+            }
+            SPWeb hub = new SPWeb("http://hub.zentavan.example/sites/hub");
+            SPList hubList = hub.Lists.GetList(hub.Lists.Add("ZENTAVAN Hub Items", "", SPListTemplateType.GenericList), false);
+            hubList.EventReceivers.Add(typeof(HubItemListReceiver));
+            hub.Lists.Add("ZENTAVAN Notifications", "", SPListTemplateType.GenericList);
+
+            SPListItem hubItem = hubList.Items.Add();
+            hubItem["Title"] = Path.GetFileNameWithoutExtension(args[0]);
+            hubItem["ZENTAVAN_EnclosureXML"] = File.ReadAllText(args[0]);
+            hubItem["ZENTAVAN_RawDataXML"] = File.ReadAllText(args[1]);
+            hubItem["ZENTAVAN_TrackingState"] = args[2];
+            hubItem["ZENTAVAN_Expiration"] = DateTime.Parse(args[3], CultureInfo.InvariantCulture);
+            hubItem.Update();
+            Console.WriteLine("Hub item " + hubItem.ID + " added to " + hub.Url);
+
+            hubItem["ZENTAVAN_TrackingState"] = args.Length > 4 ? args[4] : "Monitor";
+            hubItem.Update();
+
+            Console.WriteLine("Notifications:");
+            foreach (SPListItem entry in hub.Lists.TryGetList("ZENTAVAN Notifications").Items)
+            {
+                Console.WriteLine("  {0} | Importance: {1} | Item: {2} | Expiration: {3:yyyy-MM-dd}", entry["Title"], entry["Importance"], entry["Item"], entry["Expiration"]);
+            }
+            return 0;
+        }
+    }
+}
