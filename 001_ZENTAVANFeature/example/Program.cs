@@ -1,10 +1,14 @@
 // Does SharePoint's part for 001 on the stand-in: makes the hub web and its lists, adds and updates
-// a hub item, and prints the notification entries that the receiver wrote.
+// a hub item, prints the notification entries that the receiver wrote, and serves the view web
+// parts for the hub item.
 using System;
 using System.Globalization;
 using System.IO;
 using Microsoft.SharePoint;
+using Microsoft.SharePoint.WebPartPages;
 using ZENTAVANFeature.EventReceivers.HubItemListReceiver;
+using ZENTAVANFeature.WebParts.ViewAlertWebPart;
+using ZENTAVANFeature.WebParts.ViewAttachmentWebPart;
 
 namespace ZENTAVANFeature.Example
 {
@@ -43,6 +47,16 @@ namespace ZENTAVANFeature.Example
             {
                 Console.WriteLine("  {0} | Importance: {1} | Item: {2} | Expiration: {3:yyyy-MM-dd}", entry["Title"], entry["Importance"], entry["Item"], entry["Expiration"]);
             }
+
+            foreach (string stylesheet in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ZENTAVANDocuments")))
+            {
+                hub.Files.Add("ZENTAVANDocuments/" + Path.GetFileName(stylesheet), File.ReadAllBytes(stylesheet));
+            }
+            string query = "ListId=" + hubList.ID + "&HubItemID=" + hubItem.ID;
+            Console.WriteLine("ViewAlertWebPart (?" + query + "):");
+            Console.WriteLine(SPPageHost.Render(typeof(ViewAlertWebPart), hub, query));
+            Console.WriteLine("ViewAttachmentWebPart (?" + query + "):");
+            Console.WriteLine(SPPageHost.Render(typeof(ViewAttachmentWebPart), hub, query));
             return 0;
         }
     }

@@ -1,0 +1,1 @@
+<%@ Control Language="C#" Inherits="ZENTAVANFeature.WebParts.ViewAlertWebPart.ViewAlertWebPartUserControl" %>
