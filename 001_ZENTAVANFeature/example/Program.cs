@@ -1,11 +1,12 @@
-// Does SharePoint's part for 001 on the stand-in: makes the hub web and its lists, adds and updates
-// a hub item, prints the notification entries that the receiver wrote, and serves the view web
+// Does SharePoint's part for 001 on the stand-in: makes the hub web and its lists, publishes an item
+// of a source web to the hub through the ZENTAVANPublishItemToHub workflow, updates the hub item, prints the notification entries that the receiver wrote, and serves the view web
 // parts for the hub item.
 using System;
 using System.Globalization;
 using System.IO;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.WebPartPages;
+using Microsoft.SharePoint.Workflow;
 using ZENTAVANFeature.EventReceivers.HubItemListReceiver;
 using ZENTAVANFeature.WebParts.ViewAlertWebPart;
 using ZENTAVANFeature.WebParts.ViewAttachmentWebPart;
@@ -30,15 +31,30 @@ namespace ZENTAVANFeature.Example
             hubList.EventReceivers.Add(typeof(HubItemListReceiver));
             hub.Lists.Add("ZENTAVAN Notifications", "", SPListTemplateType.GenericList);
 
-            SPListItem hubItem = hubList.Items.Add();
-            hubItem["Title"] = Path.GetFileNameWithoutExtension(args[0]);
-            hubItem["ZENTAVAN_EnclosureXML"] = File.ReadAllText(args[0]);
-            hubItem["ZENTAVAN_RawDataXML"] = File.ReadAllText(args[1]);
-            hubItem["ZENTAVAN_TrackingState"] = args[2];
-            hubItem["ZENTAVAN_Expiration"] = DateTime.Parse(args[3], CultureInfo.InvariantCulture);
-            hubItem.Update();
-            Console.WriteLine("Hub item " + hubItem.ID + " added to " + hub.Url);
+            SPWeb source = new SPWeb("http://source.zentavan.example/sites/team");
+            SPList connections = source.Lists.GetList(source.Lists.Add("ZENTAVAN Hub Connections", "", SPListTemplateType.GenericList), false);
+            SPListItem connection = connections.Items.Add();
+            connection["URL"] = hub.Url;
+            connection.Update();
+            SPList alerts = source.Lists.GetList(source.Lists.Add("Alerts", "", SPListTemplateType.GenericList), false);
+            SPListItem alert = alerts.Items.Add();
+            alert["Title"] = Path.GetFileNameWithoutExtension(args[0]);
+            alert["ZENTAVAN_EnclosureXML"] = File.ReadAllText(args[0]);
+            alert["ZENTAVAN_RawDataXML"] = File.ReadAllText(args[1]);
+            alert["ZENTAVAN_TrackingState"] = args[2];
+            alert["ZENTAVAN_Expiration"] = DateTime.Parse(args[3], CultureInfo.InvariantCulture);
+            alert.Update();
 
+            ZENTAVANPublishItemToHub.ZENTAVANPublishItemToHub workflow = new ZENTAVANPublishItemToHub.ZENTAVANPublishItemToHub();
+            SPWorkflowManager.StartWorkflow(alert, workflow);
+            Console.WriteLine("Result: " + workflow.Result);
+            Console.WriteLine("Message: " + workflow.Message);
+            if (!workflow.Result)
+            {
+                return 1;
+            }
+
+            SPListItem hubItem = hubList.GetItemById(hubList.Items.Count);
             hubItem["ZENTAVAN_TrackingState"] = args.Length > 4 ? args[4] : "Monitor";
             hubItem.Update();
 
