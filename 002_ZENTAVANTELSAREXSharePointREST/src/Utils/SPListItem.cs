@@ -53,7 +53,7 @@ namespace ZENTAVAN.TELSAREX.SharePoint.REST.Utils
 
             if (attributes.TryGetValue("ID", out attribute))
             {
-                value.ID = attribute as string;
+                value.ID = System.Convert.ToString(attribute);
             }
             return value;
         }
