@@ -108,7 +108,7 @@ namespace Microsoft.SharePoint
     }
 
     [Serializable]
-    public class SPListCollection : IEnumerable
+    public class SPListCollection
     {
         private readonly List<SPList> _lists = new List<SPList>();
         private readonly SPWeb _web;
@@ -143,11 +143,6 @@ namespace Microsoft.SharePoint
         public void Delete(Guid uniqueID)
         {
             _lists.Remove(GetList(uniqueID, false));
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return _lists.GetEnumerator();
         }
     }
 

@@ -85,7 +85,6 @@ namespace System.Workflow.ComponentModel
 
     public enum ActivityExecutionStatus
     {
-        Executing,
         Closed
     }
 
@@ -185,7 +184,6 @@ namespace Microsoft.SharePoint.Workflow
     public class SPWorkflowActivationProperties
     {
         public SPWeb Web { get; internal set; }
-        public SPListItem Item { get; internal set; }
     }
 
     public class SPItemKey
@@ -201,7 +199,7 @@ namespace Microsoft.SharePoint.Workflow
         {
             workflow.GetType().GetField("__list").SetValue(workflow, item.ParentList.ID.ToString());
             workflow.GetType().GetField("__itemId").SetValue(workflow, item.ID);
-            workflow.ActivationProperties = new SPWorkflowActivationProperties { Web = item.ParentList.ParentWeb, Item = item };
+            workflow.ActivationProperties = new SPWorkflowActivationProperties { Web = item.ParentList.ParentWeb };
             workflow.Execute(new ActivityExecutionContext());
         }
     }
