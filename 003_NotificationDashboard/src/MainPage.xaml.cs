@@ -93,9 +93,9 @@ namespace NotificationDashboard
         {
             _currentUser = _web.CurrentUser;
             
-            // Fires at once, then every 30000 ms (30 seconds); the timer only starts after the
-            // first query succeeds.
-            _refreshTimer.Change(0, _timerValue);
+            // Fires at once; each refresh then arms the next one 30000 ms (30 seconds) after it
+            // ends, so two never run at once. The timer only starts after the first query succeeds.
+            _refreshTimer.Change(0, Timeout.Infinite);
         }
 
 
@@ -145,11 +145,18 @@ namespace NotificationDashboard
             camlQuery.ViewXml = queryText;
             _hubItems = hubItemsList.GetItems(camlQuery);
             _context.Load(_hubItems);
-            // Blocks this timer thread; if a query outlasts the 30 second period, the next tick
-            // can start while this one is still running.
-            _context.ExecuteQuery();
+            // Blocks this timer thread; a refresh whose query fails is skipped and the next one
+            // tries again.
+            try
+            {
+                _context.ExecuteQuery();
 
-            BindData();
+                BindData();
+            }
+            catch (Exception)
+            {
+            }
+            _refreshTimer.Change(_timerValue, Timeout.Infinite);
         }
 
         void BindData()
@@ -164,9 +171,8 @@ namespace NotificationDashboard
                 {
                     loc = new HubItem();
                     loc.Identifier = Convert.ToInt32(li["ID"]);
-                    // Throws if an item has no tracking state; ToString is called on the field
-                    // value directly.
-                    loc.TrackingState = li["ZENTAVAN_TrackingState"].ToString();
+                    // An item without a tracking state gets an empty one and counts in the total only.
+                    loc.TrackingState = Convert.ToString(li["ZENTAVAN_TrackingState"]);
                     localHubItems.Add(loc);
                 }
 

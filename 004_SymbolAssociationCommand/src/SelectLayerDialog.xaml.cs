@@ -51,7 +51,7 @@ namespace SymbolAssociationCommand
 
         private void lbLayers_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            OKButton.IsEnabled = true;
+            OKButton.IsEnabled = lbLayers.SelectedItem != null;
         }
     }
 }

@@ -40,7 +40,7 @@ namespace SharePointRest
             foreach (Dictionary<string, object> list in Children(web, "Lists"))
             {
                 list["Id"] = Guid.NewGuid().ToString();
-                list["ListItemEntityTypeFullName"] = "SP.Data." + ((string)list["Title"]).Replace(" ", "") + "ListItem";
+                list["ListItemEntityTypeFullName"] = "SP.Data." + Regex.Replace((string)list["Title"], "[^A-Za-z0-9]", "") + "ListItem";
                 foreach (Dictionary<string, object> item in Children(list, "Items"))
                 {
                     NewItem(item);
@@ -164,7 +164,7 @@ namespace SharePointRest
             }
             Match match = Regex.Match(call, @"^web/lists(?:/getbytitle\('(?<title>.*?)'\)|\(guid'(?<id>[^']*)'\))(?<items>/items(?:\((?<item>\d+)\))?)?$", RegexOptions.IgnoreCase);
             Dictionary<string, object> list = match.Success
-                ? Children(web, "Lists").FirstOrDefault(l => string.Equals((string)l["Title"], match.Groups["title"].Value, StringComparison.OrdinalIgnoreCase) || (string)l["Id"] == match.Groups["id"].Value)
+                ? Children(web, "Lists").FirstOrDefault(l => string.Equals((string)l["Title"], match.Groups["title"].Value.Replace("''", "'"), StringComparison.OrdinalIgnoreCase) || (string)l["Id"] == match.Groups["id"].Value)
                 : null;
             if (list == null)
             {

@@ -16,7 +16,7 @@ namespace ZENTAVAN.Tests
     /// </summary>
     public class SharePointRestTests : IDisposable
     {
-        private const string Seed = "{'Url': 'sites/ops', 'Title': 'Operations', 'Webs': [{'Url': 'field', 'Title': 'Field Teams'}],"
+        private const string Seed = "{'Url': 'sites/ops', 'Title': 'Operations', 'Webs': [{'Url': 'field', 'Title': 'Field Teams', 'Lists': [{'Title': 'Crew Log'}]}],"
             + " 'Lists': [{'Title': 'Incidents', 'Items': [{'Title': 'Bridge closed'}, {'Title': 'Power outage'}]}]}";
 
         private readonly SharePointRestServer _server = new SharePointRestServer(Seed.Replace('\'', '"'));
@@ -57,6 +57,7 @@ namespace ZENTAVAN.Tests
             SPWeb subWeb = Assert.Single(web.Webs);
             Assert.Equal("Field Teams", subWeb.Title);
             Assert.Equal(_site.Url + "/field", subWeb.Url);
+            Assert.Equal("Crew Log", subWeb.GetListByTitle("Crew Log").Title);
         }
 
         [Fact]
@@ -98,6 +99,18 @@ namespace ZENTAVAN.Tests
             SPList list = new SPWeb(_site).GetListByTitle("Incidents");
             Assert.Empty(list.GetItemsByQuery("Title startswith 'Road'"));
             Assert.Contains("is not valid", _log.ToString());
+        }
+
+        [Fact]
+        public void AnUnreachableServerIsLoggedAndNothingIsWritten()
+        {
+            SPList list = new SPWeb(_site).GetListByTitle("Incidents");
+            SPListItem item = list.Items[0];
+            _server.Stop();
+            Assert.Null(new SPWeb(_site).GetListByTitle("Incidents"));
+            Assert.False(list.AddNewItem(new SPListItem(list)));
+            Assert.False(list.UpdateItem(item));
+            Assert.Contains("ConnectFailure", _log.ToString());
         }
     }
 }

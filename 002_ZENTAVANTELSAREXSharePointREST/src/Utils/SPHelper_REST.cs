@@ -60,7 +60,11 @@ namespace ZENTAVAN.TELSAREX.SharePoint.REST.Utils
             {
                 WebResponse errorResponse = ex.Response;
                 HttpWebResponse httpResponse = (HttpWebResponse)errorResponse;
-                if (httpResponse.StatusCode != HttpStatusCode.NotFound)
+                if (httpResponse == null)
+                {
+                    Logger.AddLogEntry("An error occurred: " + ex.Message, ex);
+                }
+                else if (httpResponse.StatusCode != HttpStatusCode.NotFound)
                 {
                     using (Stream stream = errorResponse.GetResponseStream())
                     {
@@ -93,11 +97,11 @@ namespace ZENTAVAN.TELSAREX.SharePoint.REST.Utils
             }
 
             ApplyCredentials(endpointRequest, scData);
-            Stream stream = endpointRequest.GetRequestStream();
-            stream.Write(data, 0, data.Length);
-            stream.Close();
             try
             {
+                Stream stream = endpointRequest.GetRequestStream();
+                stream.Write(data, 0, data.Length);
+                stream.Close();
                 WebResponse webResponse = endpointRequest.GetResponse();
                 using (Stream responsestream = webResponse.GetResponseStream())
                 {
@@ -115,12 +119,19 @@ namespace ZENTAVAN.TELSAREX.SharePoint.REST.Utils
             catch (WebException ex)
             {
                 WebResponse errorResponse = ex.Response;
-                using (Stream responsestream = errorResponse.GetResponseStream())
+                if (errorResponse == null)
                 {
-                    var reader = new StreamReader(responsestream, Encoding.GetEncoding("utf-8"));
-                    response = reader.ReadToEnd();
-                    Logger.AddLogEntry("An error occurred: " + response, ex);
-                    reader.Close();
+                    Logger.AddLogEntry("An error occurred: " + ex.Message, ex);
+                }
+                else
+                {
+                    using (Stream responsestream = errorResponse.GetResponseStream())
+                    {
+                        var reader = new StreamReader(responsestream, Encoding.GetEncoding("utf-8"));
+                        response = reader.ReadToEnd();
+                        Logger.AddLogEntry("An error occurred: " + response, ex);
+                        reader.Close();
+                    }
                 }
 
             }
@@ -148,11 +159,11 @@ namespace ZENTAVAN.TELSAREX.SharePoint.REST.Utils
             endpointRequest.Headers["IF-MATCH"] = "*";
 
             ApplyCredentials(endpointRequest, scData);
-            Stream stream = endpointRequest.GetRequestStream();
-            stream.Write(data, 0, data.Length);
-            stream.Close();
             try
             {
+                Stream stream = endpointRequest.GetRequestStream();
+                stream.Write(data, 0, data.Length);
+                stream.Close();
                 WebResponse webResponse = endpointRequest.GetResponse();
                 HttpWebResponse httpResponse = (HttpWebResponse)webResponse;
                 if (httpResponse.StatusCode == HttpStatusCode.NoContent)
@@ -174,12 +185,19 @@ namespace ZENTAVAN.TELSAREX.SharePoint.REST.Utils
             catch (WebException ex)
             {
                 WebResponse errorResponse = ex.Response;
-                using (Stream responsestream = errorResponse.GetResponseStream())
+                if (errorResponse == null)
                 {
-                    var reader = new StreamReader(responsestream, Encoding.GetEncoding("utf-8"));
-                    response = reader.ReadToEnd();
-                    Logger.AddLogEntry("An error occurred: " + response, ex);
-                    reader.Close();
+                    Logger.AddLogEntry("An error occurred: " + ex.Message, ex);
+                }
+                else
+                {
+                    using (Stream responsestream = errorResponse.GetResponseStream())
+                    {
+                        var reader = new StreamReader(responsestream, Encoding.GetEncoding("utf-8"));
+                        response = reader.ReadToEnd();
+                        Logger.AddLogEntry("An error occurred: " + response, ex);
+                        reader.Close();
+                    }
                 }
 
             }

@@ -111,7 +111,7 @@ namespace ZENTAVAN.TELSAREX.SharePoint.REST.Utils
         internal bool AddNewItem(SPListItem newItem)
         {
             bool success = false;
-            string queryUrl = Web.Url + "/_api/web/lists/GetByTitle('" + Title + "')/items";
+            string queryUrl = Web.Url + "/_api/web/lists/GetByTitle('" + System.Uri.EscapeDataString(Title.Replace("'", "''")) + "')/items";
             string postData = newItem.ToJSON();
             string response = SPHelper_REST.PostData(queryUrl, postData, Web.ConfigData, Web.ClientContext.FormDigest);
 
@@ -127,7 +127,7 @@ namespace ZENTAVAN.TELSAREX.SharePoint.REST.Utils
         internal bool UpdateItem(SPListItem listItem)
         {
             bool success = false;
-            string urlTemplate = Web.Url + "/_api/web/lists/GetByTitle('" + Title + "')/items(" + listItem.ID.ToString() + ")";
+            string urlTemplate = Web.Url + "/_api/web/lists/GetByTitle('" + System.Uri.EscapeDataString(Title.Replace("'", "''")) + "')/items(" + listItem.ID.ToString() + ")";
             string postData = listItem.ToJSON();
             success = SPHelper_REST.UpdateData(urlTemplate, postData, Web.ConfigData, Web.ClientContext.FormDigest);
             return success;

@@ -18,6 +18,7 @@ namespace ZENTAVAN.TELSAREX.SharePoint.REST.Utils
         internal SPWeb(SiteConfigData scData)
         {
             ConfigData = scData;
+            Url = scData.Url;
             ClientContext = new ClientContext(scData);
             GetAttributes();
         }
@@ -85,7 +86,7 @@ namespace ZENTAVAN.TELSAREX.SharePoint.REST.Utils
             SPList list = null;
             if (!_lists.TryGetValue(title, out list))
             {
-                string listResponse = SPHelper_REST.RequestData(ConfigData.Url + "/_api/web/lists/getbytitle('" + title + "')", ConfigData);
+                string listResponse = SPHelper_REST.RequestData(Url + "/_api/web/lists/getbytitle('" + System.Uri.EscapeDataString(title.Replace("'", "''")) + "')", ConfigData);
                 JavaScriptSerializer serializer = new JavaScriptSerializer();
                 Dictionary<string, object> result = serializer.Deserialize<Dictionary<string, object>>(listResponse);
                 object dValue;
