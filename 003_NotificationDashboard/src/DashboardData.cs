@@ -6,7 +6,7 @@ namespace NotificationDashboard
         public int NumberOfIgnoredItems { get; set; }
         public int NumberOfMonitorItems { get; set; }
         public int NumberOfNoneItems { get; set; }
-        public int TolalNumberOfItems { get; set; }
+        public int TotalNumberOfItems { get; set; }
 
         /// <summary>
         /// Called before every refresh so states that vanished since the last refresh fall back to
@@ -18,7 +18,7 @@ namespace NotificationDashboard
             NumberOfIgnoredItems = 0;
             NumberOfMonitorItems = 0;
             NumberOfNoneItems = 0;
-            TolalNumberOfItems = 0;
+            TotalNumberOfItems = 0;
         }
     }
 }

@@ -165,22 +165,22 @@ namespace NotificationDashboard
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
                 List<HubItem> localHubItems = new List<HubItem>();
-                HubItem loc;
+                HubItem hubItem;
                 
                 foreach (ListItem li in _hubItems)
                 {
-                    loc = new HubItem();
-                    loc.Identifier = Convert.ToInt32(li["ID"]);
+                    hubItem = new HubItem();
+                    hubItem.Identifier = Convert.ToInt32(li["ID"]);
                     // An item without a tracking state gets an empty one and counts in the total only.
-                    loc.TrackingState = Convert.ToString(li["ZENTAVAN_TrackingState"]);
-                    localHubItems.Add(loc);
+                    hubItem.TrackingState = Convert.ToString(li["ZENTAVAN_TrackingState"]);
+                    localHubItems.Add(hubItem);
                 }
 
                 //Get Totals
                 _dashboardData.ClearTotals();
                 // The total counts every returned item, including states other than the four named
                 // ones, so it can exceed the sum of the four counts.
-                _dashboardData.TolalNumberOfItems = _hubItems.Count;
+                _dashboardData.TotalNumberOfItems = _hubItems.Count;
 
                 // Groups by the exact text, so "action" and "Action" land in different groups and
                 // only the exact-case names are counted.
@@ -201,7 +201,7 @@ namespace NotificationDashboard
                         _dashboardData.NumberOfNoneItems = tsc.TrackingCount;                   
                 }
 
-                lblTotalValue.Content = _dashboardData.TolalNumberOfItems.ToString();
+                lblTotalValue.Content = _dashboardData.TotalNumberOfItems.ToString();
                 lblActionValue.Content = _dashboardData.NumberOfActionItems.ToString();
                 lblMonitorValue.Content = _dashboardData.NumberOfMonitorItems.ToString();
                 lblIgnoreValue.Content = _dashboardData.NumberOfIgnoredItems.ToString();
