@@ -37,7 +37,7 @@ namespace ZENTAVANPublishItemToHub
         private void InitializeComponent()
         {
             base.CanModifyActivities = true;
-            ActivityBind activityBind = new ActivityBind();
+            ActivityBind activityBind1 = new ActivityBind();
             ActivityBind activityBind2 = new ActivityBind();
             ActivityBind activityBind3 = new ActivityBind();
             ActivityBind activityBind4 = new ActivityBind();
@@ -46,16 +46,16 @@ namespace ZENTAVANPublishItemToHub
             ActivityBind activityBind7 = new ActivityBind();
             ActivityBind activityBind8 = new ActivityBind();
             CorrelationToken refObject = new CorrelationToken();
-            WorkflowDataField item = new WorkflowDataField();
-            WorkflowDataField item2 = new WorkflowDataField();
-            WorkflowDataField item3 = new WorkflowDataField();
-            WorkflowDataField item4 = new WorkflowDataField();
-            WorkflowDataField item5 = new WorkflowDataField();
-            WorkflowDataField item6 = new WorkflowDataField();
-            WorkflowDataField item7 = new WorkflowDataField();
-            WorkflowDataField item8 = new WorkflowDataField();
-            WorkflowDataField item9 = new WorkflowDataField();
-            WorkflowDataField item10 = new WorkflowDataField();
+            WorkflowDataField listField = new WorkflowDataField();
+            WorkflowDataField itemField = new WorkflowDataField();
+            WorkflowDataField contextField = new WorkflowDataField();
+            WorkflowDataField initParamsField = new WorkflowDataField();
+            WorkflowDataField workflowIdField = new WorkflowDataField();
+            WorkflowDataField historyListField = new WorkflowDataField();
+            WorkflowDataField taskListField = new WorkflowDataField();
+            WorkflowDataField itemIdField = new WorkflowDataField();
+            WorkflowDataField resultField = new WorkflowDataField();
+            WorkflowDataField messageField = new WorkflowDataField();
             this.PublishingAction1 = new PublishingWorkflowAction.PublishingAction();
             this.SequenceActivity1 = new SequenceActivity();
             this.ApplyActivation1 = new ApplyActivation();
@@ -64,8 +64,8 @@ namespace ZENTAVANPublishItemToHub
             // 
             // activitybind1
             // 
-            activityBind.Name = "ZENTAVANPublishItemToHub";
-            activityBind.Path = "Message";
+            activityBind1.Name = "ZENTAVANPublishItemToHub";
+            activityBind1.Path = "Message";
 
             // 
             // activitybind2
@@ -97,7 +97,7 @@ namespace ZENTAVANPublishItemToHub
             this.PublishingAction1.HubListId = "ZENTAVAN Hub Connections";
             this.PublishingAction1.HubListItem = 1;
             this.PublishingAction1.Name = "PublishingAction1";
-            this.PublishingAction1.SetBinding(PublishingWorkflowAction.PublishingAction.PublicationResultMsgProperty, activityBind);
+            this.PublishingAction1.SetBinding(PublishingWorkflowAction.PublishingAction.PublicationResultMsgProperty, activityBind1);
             this.PublishingAction1.SetBinding(PublishingWorkflowAction.PublishingAction.__ContextProperty, activityBind2);
             this.PublishingAction1.SetBinding(PublishingWorkflowAction.PublishingAction.PublicationResultProperty, activityBind3);
             this.PublishingAction1.SetBinding(PublishingWorkflowAction.PublishingAction.ListItemProperty, activityBind4);
@@ -160,72 +160,72 @@ namespace ZENTAVANPublishItemToHub
             // 
             // __list
             // 
-            item.Name = "__list";
-            item.Type = "System.String";
+            listField.Name = "__list";
+            listField.Type = "System.String";
 
             // 
             // __item
             // 
-            item2.Name = "__item";
-            item2.Type = "Microsoft.SharePoint.Workflow.SPItemKey, Microsoft.SharePoint, Version=14.0.0.0, Culture=neutral, PublicKeyToken=71e9bce111e9429c";
+            itemField.Name = "__item";
+            itemField.Type = "Microsoft.SharePoint.Workflow.SPItemKey, Microsoft.SharePoint, Version=14.0.0.0, Culture=neutral, PublicKeyToken=71e9bce111e9429c";
 
             // 
             // __context
             // 
-            item3.Name = "__context";
-            item3.Type = "Microsoft.SharePoint.WorkflowActions.WorkflowContext";
+            contextField.Name = "__context";
+            contextField.Type = "Microsoft.SharePoint.WorkflowActions.WorkflowContext";
 
             // 
             // __initParams
             // 
-            item4.Name = "__initParams";
-            item4.Type = "Microsoft.SharePoint.Workflow.SPWorkflowActivationProperties";
+            initParamsField.Name = "__initParams";
+            initParamsField.Type = "Microsoft.SharePoint.Workflow.SPWorkflowActivationProperties";
 
             // 
             // __workflowId
             // 
-            item5.Name = "__workflowId";
-            item5.Type = "System.Guid";
+            workflowIdField.Name = "__workflowId";
+            workflowIdField.Type = "System.Guid";
 
             // 
             // __historylist
             // 
-            item6.Name = "__historylist";
-            item6.Type = "System.String";
+            historyListField.Name = "__historylist";
+            historyListField.Type = "System.String";
 
             // 
             // __tasklist
             // 
-            item7.Name = "__tasklist";
-            item7.Type = "System.String";
+            taskListField.Name = "__tasklist";
+            taskListField.Type = "System.String";
 
             // 
             // __itemId
             // 
-            item8.Name = "__itemId";
-            item8.Type = "System.Int32";
+            itemIdField.Name = "__itemId";
+            itemIdField.Type = "System.Int32";
 
             // 
             // Result
             // 
-            item9.Name = "Result";
-            item9.Type = "System.Boolean";
+            resultField.Name = "Result";
+            resultField.Type = "System.Boolean";
 
             // 
             // Message
             // 
-            item10.Name = "Message";
-            item10.Type = "System.String";
-            this.WorkflowFields.Add(item);
-            this.WorkflowFields.Add(item2);
-            this.WorkflowFields.Add(item3);
-            this.WorkflowFields.Add(item4);
-            this.WorkflowFields.Add(item5);
-            this.WorkflowFields.Add(item6);
-            this.WorkflowFields.Add(item7);
-            this.WorkflowFields.Add(item8);
-            this.WorkflowFields.Add(item9);
-            this.WorkflowFields.Add(item10);
+            messageField.Name = "Message";
+            messageField.Type = "System.String";
+            this.WorkflowFields.Add(listField);
+            this.WorkflowFields.Add(itemField);
+            this.WorkflowFields.Add(contextField);
+            this.WorkflowFields.Add(initParamsField);
+            this.WorkflowFields.Add(workflowIdField);
+            this.WorkflowFields.Add(historyListField);
+            this.WorkflowFields.Add(taskListField);
+            this.WorkflowFields.Add(itemIdField);
+            this.WorkflowFields.Add(resultField);
+            this.WorkflowFields.Add(messageField);
             this.CanModifyActivities = false;
         }
 

@@ -33,10 +33,10 @@ namespace ZENTAVANFeature.Features.ZENTAVAN
         /// </summary>
         private void DeleteList(SPListCollection lists, string listName)
         {
-            var Tasks = lists.TryGetList(listName);
-            if (Tasks != null)
+            var list = lists.TryGetList(listName);
+            if (list != null)
             {
-                lists.Delete(Tasks.ID);
+                lists.Delete(list.ID);
             }
         }
 

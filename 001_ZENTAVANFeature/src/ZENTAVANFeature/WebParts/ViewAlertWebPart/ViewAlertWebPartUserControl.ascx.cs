@@ -84,12 +84,12 @@ namespace ZENTAVANFeature.WebParts.ViewAlertWebPart
                     {
                         string xmlData = HubItem["ZENTAVAN_EnclosureXML"].ToString();
 
-                        string capV2Signature = "urn:oasis:names:tc:emergency:cap:1.2";
+                        string capV12Signature = "urn:oasis:names:tc:emergency:cap:1.2";
                         string xsltPath = "";
                         // The signature must appear after the first character; a document starting
                         // exactly with it would get the older stylesheet. Any document lacking it
                         // falls back to CAP.xslt.
-                        if (xmlData.IndexOf(capV2Signature) > 0) //Check for CAP V2 signature
+                        if (xmlData.IndexOf(capV12Signature) > 0) //Check for CAP 1.2 signature
                         {
                             xsltPath = "ZENTAVANDocuments/CAP_v12.xslt";
 
