@@ -40,11 +40,8 @@ namespace ZENTAVAN.TELSAREX.SharePoint.REST.Utils
         
         private List<SPListItem> GetItems()
         {
-            List<SPListItem> listItems = null;
-            
             string items = SPHelper_REST.RequestData(Web.Url + "/_api/web/lists(guid'" + Id + "')/items", Web.ConfigData);
-            listItems = ParseItems(items);
-            return listItems;
+            return ParseItems(items);
         }
 
         List<SPListItem> ParseItems(string response)
@@ -99,13 +96,10 @@ namespace ZENTAVAN.TELSAREX.SharePoint.REST.Utils
         }
         internal List<SPListItem> GetItemsByQuery(string query)
         {
-            List<SPListItem> items = null;
-
             string queryUrl = Web.Url + "/_api/web/lists(guid'" + Id + "')/items?$filter=" + query;
 
             string listItems = SPHelper_REST.RequestData(queryUrl, Web.ConfigData);
-            items = ParseItems(listItems);
-            return items;
+            return ParseItems(listItems);
         }
 
         internal bool AddNewItem(SPListItem newItem)
@@ -126,11 +120,9 @@ namespace ZENTAVAN.TELSAREX.SharePoint.REST.Utils
 
         internal bool UpdateItem(SPListItem listItem)
         {
-            bool success = false;
-            string urlTemplate = Web.Url + "/_api/web/lists/GetByTitle('" + System.Uri.EscapeDataString(Title.Replace("'", "''")) + "')/items(" + listItem.ID.ToString() + ")";
+            string queryUrl = Web.Url + "/_api/web/lists/GetByTitle('" + System.Uri.EscapeDataString(Title.Replace("'", "''")) + "')/items(" + listItem.ID + ")";
             string postData = listItem.ToJSON();
-            success = SPHelper_REST.UpdateData(urlTemplate, postData, Web.ConfigData, Web.ClientContext.FormDigest);
-            return success;
+            return SPHelper_REST.UpdateData(queryUrl, postData, Web.ConfigData, Web.ClientContext.FormDigest);
         }
 
     }

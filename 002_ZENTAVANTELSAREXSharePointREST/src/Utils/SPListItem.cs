@@ -34,10 +34,8 @@ namespace ZENTAVAN.TELSAREX.SharePoint.REST.Utils
 
         internal string ToJSON()
         {
-            string response = "";
             JavaScriptSerializer serializer = new JavaScriptSerializer();
-            response = serializer.Serialize(_values);
-            return response;
+            return serializer.Serialize(_values);
         }
 
         internal static SPListItem Create(Dictionary<string, object> attributes)
